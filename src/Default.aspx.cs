@@ -218,6 +218,7 @@ namespace webCalcularRecebimentoVALVAREX
             {
                 DataRow dr = Dt.NewRow();
                 dr["ID"] = id;
+                dr["DESCRICAO"] = item.Descricao;
                 dr["TAXA"] = "VALOR";
                 dr["VALOR"] = item.Valor._Valor;
                 dr["_25"] = item.Valor._25;
@@ -227,6 +228,7 @@ namespace webCalcularRecebimentoVALVAREX
 
                 dr = Dt.NewRow();
                 dr["ID"] = id;
+                dr["DESCRICAO"] = item.Descricao;
                 dr["TAXA"] = "MULTA";
                 dr["VALOR"] = item.Multa._Valor;
                 dr["_25"] = item.Multa._25;
@@ -236,6 +238,7 @@ namespace webCalcularRecebimentoVALVAREX
 
                 dr = Dt.NewRow();
                 dr["ID"] = id;
+                dr["DESCRICAO"] = item.Descricao;
                 dr["TAXA"] = "JUROS";
                 dr["VALOR"] = item.Juros._Valor;
                 dr["_25"] = item.Juros._25;
@@ -245,6 +248,7 @@ namespace webCalcularRecebimentoVALVAREX
 
                 dr = Dt.NewRow();
                 dr["ID"] = id;
+                dr["DESCRICAO"] = item.Descricao;
                 dr["TAXA"] = "CORRECAO";
                 dr["VALOR"] = item.Correcao._Valor;
                 dr["_25"] = item.Correcao._25;
@@ -256,6 +260,7 @@ namespace webCalcularRecebimentoVALVAREX
                 // added after the four part rows.
                 dr = Dt.NewRow();
                 dr["ID"] = id;
+                dr["DESCRICAO"] = item.Descricao;
                 dr["TAXA"] = "TOTAL";
                 dr["VALOR"] = Dt.AsEnumerable().Where(r => r.Field<int>("ID") == id).Sum(r => r.Field<decimal>("VALOR"));
                 dr["_25"] = Dt.AsEnumerable().Where(r => r.Field<int>("ID") == id).Sum(r => r.Field<decimal>("_25"));
