@@ -39,7 +39,6 @@ public sealed class Servidor : IDisposable
 public sealed class Pagina(HttpClient http, HttpStatusCode status, string html)
 {
     public HttpStatusCode Status => status;
-    public string Html => html;
 
     public static Pagina Abrir(HttpClient http)
     {
