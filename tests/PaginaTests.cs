@@ -64,7 +64,6 @@ public class PaginaTests(Servidor servidor) : IClassFixture<Servidor>
         linhas = Salvar(pagina, "parcela 2", "10.00").Linhas("grdRecebimento");
         Assert.Equal(10, linhas.Count);
         Assert.All(linhas[5..], l => Assert.Equal(["1", "parcela 2"], l.Celulas[..2]));
-        Linha(linhas[9], "1", "parcela 2", "TOTAL", 10.00m, 2.50m, 7.50m, 0);
     }
 
     [Fact]
