@@ -131,8 +131,8 @@ namespace webCalcularRecebimentoVALVAREX
             var soma25 = entity.Valor._25 + entity.Correcao._25 + entity.Juros._25 + entity.Multa._25;
             var soma75 = entity.Valor._75 + entity.Correcao._75 + entity.Juros._75 + entity.Multa._75;
 
-            // Runs over the whole list. Parts whose _PM is already 2 are skipped, so earlier
-            // payments are not shifted again.
+            // Corrects the new payment only, the last in the list, so earlier payments keep
+            // their split.
             titulo.LstRecebimento = CorrigirValores(titulo.LstRecebimento, entity._25, soma25, entity._75, soma75);
 
             var dtt = ConverterListaRecebimentos(titulo.LstRecebimento);
@@ -153,7 +153,7 @@ namespace webCalcularRecebimentoVALVAREX
         /// </summary>
         private List<Recebimento> CorrigirValores(List<Recebimento> lst, decimal valor25Taxa, decimal soma25, decimal valor75Taxa, decimal soma75)
         {
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = lst.Count - 1; i < lst.Count; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {

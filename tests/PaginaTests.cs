@@ -61,9 +61,12 @@ public class PaginaTests(Servidor servidor) : IClassFixture<Servidor>
         Linha(linhas[4], "0", "parcela 1", "TOTAL", 0.06m, 0.01m, 0.05m, 3);
         Assert.All(Caixas, caixa => Assert.Equal("", pagina.Caixa(caixa)));
 
-        linhas = Salvar(pagina, "parcela 2", "10.00").Linhas("grdRecebimento");
+        // The second payment's cent is moved in its own parts; the first payment keeps its split.
+        linhas = Salvar(pagina, "parcela 2", "0.03", "0.03").Linhas("grdRecebimento");
         Assert.Equal(10, linhas.Count);
         Assert.All(linhas[5..], l => Assert.Equal(["1", "parcela 2"], l.Celulas[..2]));
+        Linha(linhas[4], "0", "parcela 1", "TOTAL", 0.06m, 0.01m, 0.05m, 3);
+        Linha(linhas[9], "1", "parcela 2", "TOTAL", 0.06m, 0.01m, 0.05m, 3);
     }
 
     [Fact]
