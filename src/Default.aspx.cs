@@ -404,7 +404,9 @@ namespace webCalcularRecebimentoVALVAREX
                         break;
                     }
                 }
-                // Rebuilt from the adjusted list, so the TOTAL rows reflect the moved cents.
+                // Rebuilt from the adjusted list, so the TOTAL rows reflect the moved cents. The
+                // stored copy too, so a second click measures the gap against the moved cents.
+                ViewState["dtt"] = ConverterListaRecebimentos(titulo.LstRecebimento);
                 var dtt25 = ConverterListaRecebimentos(titulo.LstRecebimento);
                 decimal X25 = dtt25.AsEnumerable().Where(r => r.Field<string>("TAXA") == "TOTAL").Sum(r => r.Field<decimal>("_25"));
                 decimal X75 = dtt25.AsEnumerable().Where(r => r.Field<string>("TAXA") == "TOTAL").Sum(r => r.Field<decimal>("_75"));

@@ -83,6 +83,12 @@ public class PaginaTests(Servidor servidor) : IClassFixture<Servidor>
         Assert.Equal(["", "", "", ""], linhas[5].Celulas[..4]);
         Assert.Equal([2.51m, 7.50m], linhas[5].Celulas[4..6].Select(Numero));
         Assert.Equal("", linhas[5].Celulas[6]);
+
+        // A second click with no new payment finds the gap closed and moves no further cent.
+        pagina = Abrir().Digitar("0.08").Pressionar("btnRecebimentoSalvar",
+            ("txtRecValor", "0.01"), ("txtRecMulta", "0.01"), ("txtRecJuros", "0.01"), ("txtRecCorrecao", "0.01"));
+        var total = pagina.Pressionar("btnCalcular").Pressionar("btnCalcular").Linhas("grdTotal")[^1];
+        Assert.Equal([0.02m, 0.02m], total.Celulas[4..6].Select(Numero));
     }
 
     [Fact]
