@@ -24,7 +24,6 @@ namespace webCalcularRecebimentoVALVAREX
                 // before any of them runs.
                 Models.Titulo titulo = new Titulo();
                 titulo.LstRecebimento = new List<Recebimento>();
-                titulo.LstRecebimento = new List<Recebimento>();
                 grdRecebimento.DataSource = titulo.LstRecebimento;
                 grdRecebimento.DataBind();
                 ViewState["Titulo"] = titulo;
