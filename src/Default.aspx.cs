@@ -47,7 +47,7 @@ namespace webCalcularRecebimentoVALVAREX
             valor = Convert.ToDecimal(txtValorTitulo.Text == string.Empty ? "0" : txtValorTitulo.Text);
             // Worked example: 100.03 becomes 25.0075, which truncates to 25.00. The 75% share is
             // then 75.03.
-            valor25 = SignificantTruncate(Convert.ToDecimal(Math.Truncate(valor * 100) / 100 * (decimal)0.25), 2);
+            valor25 = SignificantTruncate(Math.Truncate(valor * 100) / 100 * 0.25M, 2);
             valor75 = valor - valor25;
             txt25Titulo.Text = valor25.ToString();
             txt75Titulo.Text = valor75.ToString();
@@ -279,8 +279,8 @@ namespace webCalcularRecebimentoVALVAREX
         /// </summary>
         private void RetornarPercentuais(decimal valor, out decimal _25, out decimal _75, out int _PM)
         {
-            var valor2 = Convert.ToDecimal(Math.Truncate(valor * 100) / 100 * (decimal)0.25);
-            var valor7 = Convert.ToDecimal(Math.Truncate(valor * 100) / 100 * (decimal)0.75);
+            var valor2 = Math.Truncate(valor * 100) / 100 * 0.25M;
+            var valor7 = Math.Truncate(valor * 100) / 100 * 0.75M;
             _25 = SignificantTruncate(valor2, 2);
             _PM = 0;
             // Only the 25% remainder is tested. For a whole-cent input, the two products'
@@ -332,7 +332,7 @@ namespace webCalcularRecebimentoVALVAREX
                 decimal total75 = dtt.AsEnumerable().Where(r => r.Field<string>("TAXA") == "TOTAL").Sum(r => r.Field<decimal>("_75"));
                 decimal valor, valor25, valor75;
                 valor = Convert.ToDecimal(txtValorTitulo.Text == string.Empty ? "0" : txtValorTitulo.Text);
-                valor25 = SignificantTruncate(Convert.ToDecimal(Math.Truncate(valor * 100) / 100 * (decimal)0.25), 2);
+                valor25 = SignificantTruncate(Math.Truncate(valor * 100) / 100 * 0.25M, 2);
                 valor75 = valor - valor25;
                 Titulo titulo = (Titulo)ViewState["Titulo"];
                 titulo._25 = valor25;
@@ -341,7 +341,7 @@ namespace webCalcularRecebimentoVALVAREX
                 // Example: a bill share of 25.00 against payment totals of 24.98 gives sub = 0.02,
                 // so two cents are moved.
                 decimal sub = titulo._25 - total25;
-                decimal sub75 = (decimal)0.00;
+                decimal sub75 = 0.00M;
                 if (sub>0)
                 {
                     // The closing break means the body runs once. Each payment therefore gives at
