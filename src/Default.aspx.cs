@@ -126,7 +126,6 @@ namespace webCalcularRecebimentoVALVAREX
             Models.Titulo titulo = (Models.Titulo)ViewState["Titulo"];
             titulo.LstRecebimento.Add(entity);
             ViewState["Titulo"] = titulo;
-            var total = entity.Soma;
             var soma25 = entity.Valor._25 + entity.Correcao._25 + entity.Juros._25 + entity.Multa._25;
             var soma75 = entity.Valor._75 + entity.Correcao._75 + entity.Juros._75 + entity.Multa._75;
 
@@ -350,17 +349,11 @@ namespace webCalcularRecebimentoVALVAREX
                     {
                         foreach (var item in titulo.LstRecebimento)
                         {
-                            var total = item.Soma;
-                            var soma25 = item.Valor._25 + item.Correcao._25 + item.Juros._25 + item.Multa._25;
-                            var soma75 = item.Valor._75 + item.Correcao._75 + item.Juros._75 + item.Multa._75;
-
                             if (item.Valor._PM == 1)
                             {
                                 item.Valor._25 = item.Valor._25 + 0.01M;
                                 item.Valor._75 = item.Valor._75 - 0.01M;
                                 item.Valor._PM = item.Valor._PM + 1;
-                                soma25 += 0.01M;
-                                soma75 -= 0.01M;
                                 sub75 += 0.01M;
                             }
                             else
@@ -369,8 +362,6 @@ namespace webCalcularRecebimentoVALVAREX
                                 item.Multa._25 = item.Multa._25 + 0.01M;
                                 item.Multa._75 = item.Multa._75 - 0.01M;
                                 item.Multa._PM = item.Multa._PM + 1;
-                                soma25 += 0.01M;
-                                soma75 -= 0.01M;
                                 sub75 += 0.01M;
                             }
                             else
@@ -379,8 +370,6 @@ namespace webCalcularRecebimentoVALVAREX
                                 item.Juros._25 = item.Juros._25 + 0.01M;
                                 item.Juros._75 = item.Juros._75 - 0.01M;
                                 item.Juros._PM = item.Juros._PM + 1;
-                                soma25 += 0.01M;
-                                soma75 -= 0.01M;
                                 sub75 += 0.01M;
                             }
                             else
@@ -389,8 +378,6 @@ namespace webCalcularRecebimentoVALVAREX
                                 item.Correcao._25 = item.Correcao._25 + 0.01M;
                                 item.Correcao._75 = item.Correcao._75 - 0.01M;
                                 item.Correcao._PM = item.Correcao._PM + 1;
-                                soma25 += 0.01M;
-                                soma75 -= 0.01M;
                                 sub75 += 0.01M;
                             }
                             // sub75 counts the cents moved so far. The scan stops as soon as it
