@@ -390,10 +390,11 @@ namespace webCalcularRecebimentoVALVAREX
                         break;
                     }
                 }
-                // Rebuilt from the adjusted list, so the TOTAL rows reflect the moved cents. The
-                // stored copy too, so a second click measures the gap against the moved cents.
-                ViewState["dtt"] = ConverterListaRecebimentos(titulo.LstRecebimento);
+                // Rebuilt from the adjusted list, so the TOTAL rows reflect the moved cents. A copy
+                // is stored before the grand-total row is added, so a second click measures the gap
+                // against the moved cents.
                 var dtt25 = ConverterListaRecebimentos(titulo.LstRecebimento);
+                ViewState["dtt"] = dtt25.Copy();
                 decimal X25 = dtt25.AsEnumerable().Where(r => r.Field<string>("TAXA") == "TOTAL").Sum(r => r.Field<decimal>("_25"));
                 decimal X75 = dtt25.AsEnumerable().Where(r => r.Field<string>("TAXA") == "TOTAL").Sum(r => r.Field<decimal>("_75"));
                 // Grand-total row: only _25 and _75 are set, and the other columns stay DBNull.
